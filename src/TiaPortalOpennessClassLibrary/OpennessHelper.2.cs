@@ -31,8 +31,8 @@ namespace TiaPortalOpennessClassLibrary
             // contents and its own subfolders.
             Collection<UserFolder> obj = new Collection<UserFolder>();
 
-            // GetSubFolder is not shown here. Each folder it returns is visited once, and the
-            // recursion ends at a folder with no subfolders.
+            // Each folder that GetSubFolder returns is visited once, and the recursion ends at a
+            // folder with no subfolders.
             foreach (var item in GetSubFolder(itemuserfolder))
             {
                 UserFolder subitem = new UserFolder();
@@ -73,6 +73,44 @@ namespace TiaPortalOpennessClassLibrary
                 }
             }
             return obj;
+        }
+
+        #endregion
+
+        #region GetSubFolder
+
+        /// <summary>
+        /// Lists the folders directly below a folder, a device item or a folder aggregation
+        /// </summary>
+        /// <param name="item">Siemens.Engineering.DeviceUserFolderAggregation, a device item or its Elements, or a system or user folder </param>
+        /// <returns>Container of the subfolders, or null for any other type</returns>
+        public static object GetSubFolder(dynamic item)
+        {
+            // As in GetSubItem, the result stays null for a null input and for any type that no
+            // branch matches, so a walk over it stops there.
+            object subfolder = null;
+            if (item != null)
+            {
+                if (item is Siemens.Engineering.DeviceUserFolderAggregation || item is Siemens.Engineering.HW.DeviceItemAggregation)
+                {
+                    // These are already the folder collection, so the item itself is returned.
+                    subfolder = item;
+                }
+                else if (item is Siemens.Engineering.HW.DeviceItem || item is Siemens.Engineering.HW.IDeviceItem)
+                {
+                    subfolder = item.Elements;
+                }
+                else if (item is Siemens.Engineering.HW.DeviceUserFolder ||
+                         item is Siemens.Engineering.SW.ProgramblockSystemFolder || item is Siemens.Engineering.SW.ProgramblockUserFolder ||
+                         item is Siemens.Engineering.SW.ControllerTagSystemFolder || item is Siemens.Engineering.SW.ControllerTagUserFolder ||
+                         item is Siemens.Engineering.SW.ControllerDatatypeSystemFolder || item is Siemens.Engineering.SW.ControllerDatatypeUserFolder ||
+                         item is Siemens.Engineering.Hmi.Tag.TagSystemFolder || item is Siemens.Engineering.Hmi.Tag.TagUserFolder ||
+                         item is Siemens.Engineering.Hmi.Screen.ScreenSystemFolder || item is Siemens.Engineering.Hmi.Screen.ScreenUserFolder)
+                {
+                    subfolder = item.Folders;
+                }
+            }
+            return subfolder;
         }
 
         #endregion

@@ -1,32 +1,18 @@
 using Siemens.Engineering;
 using Siemens.Engineering.Hmi;
 using Siemens.Engineering.Hmi.Screen;
-using Siemens.Engineering.PlcOpenUserInterface;
-using Siemens.Engineering.SW.Tags;
 using Siemens.Engineering.SW;
-using Siemens.Engineering.SW.Types;
-using Siemens.Engineering.SW.Blocks;
 using System;
 using System.IO;
 using Siemens.Engineering.Hmi.RuntimeScripting;
 using Siemens.Engineering.HW;
 using System.Windows.Forms;
-using Siemens.Engineering.HW.Features;
-using Siemens.Engineering.LoadHandlingObject;
-using Siemens.Engineering.HmiUnified;
-using Siemens.Engineering.HmiUnified.UI.HmiRuntimeScripting;
-using Siemens.Engineering.HmiUnified.UI.Widgets;
-using Siemens.Engineering.HmiUnified.UI.QueryFilters;
-using Siemens.Engineering.HmiUnified.UI;
-using Siemens.Engineering.HmiUnified.UI.Alarm;
 using Siemens.Engineering.Library;
 using Siemens.Engineering.Library.Types;
-using Siemens.Engineering.SW.ExtendedInstructions;
-using Siemens.Engineering.DrvLinkCmRegister;
 
 namespace TiaPortalOpennessClassLibrary
 {
-    public static class OpennessHelper
+    public static partial class OpennessHelper
     {
         /// <summary>
         /// export a TIA Openness item

@@ -5,16 +5,16 @@ namespace TiaPortalOpennessClassLibrary
 	/// </summary>
 	public class ItemClass
 	{
-		public object ItemData { get; set; }
+		public dynamic ItemData { get; set; }
 
-		public object SubItem { get; set; }
+		public dynamic SubItem { get; set; }
 	}
 	public class UserFolder
 	{
-		public object ItemData { get; set; }
+		public dynamic ItemData { get; set; }
 
-		public object SubItem { get; set; }
+		public dynamic SubItem { get; set; }
 
-		public object SubFolder { get; set; }
+		public dynamic SubFolder { get; set; }
 	}
 }

@@ -6,14 +6,8 @@ using System.Windows.Forms;
 
 using Siemens.Engineering;	// the TIA Portal Openness base namespace
 using Siemens.Engineering.HW;
-using Siemens.Engineering.HW.Features;
-using Siemens.Engineering.HW.Utilities;
 using Siemens.Engineering.SW;
-using Siemens.Engineering.SW.Tags;
-using Siemens.Engineering.SW.Types;
-using Siemens.Engineering.SW.ExternalSources;
 using Siemens.Engineering.Compiler;
-using Siemens.Engineering.Online;
 
 using System.IO;
 

@@ -1,0 +1,156 @@
+// Stand-in of TIA Portal V13 SP1's Openness API (namespaces Siemens.Engineering.Hmi and
+// Siemens.Engineering.Library), not the real product: an HMI target's tag and screen folders; the
+// other types are only tested with "is" by the project and stay empty.
+using System.Collections.Generic;
+using Siemens.Engineering.Compiler;
+using Siemens.Engineering.Hmi.Screen;
+using Siemens.Engineering.Hmi.Tag;
+using Siemens.Engineering.HW;
+
+namespace Siemens.Engineering.Hmi
+{
+    public class HmiTarget : DeviceItem
+    {
+        public TagSystemFolder TagFolder => Child<TagSystemFolder>();
+
+        public ScreenSystemFolder ScreenFolder => Child<ScreenSystemFolder>();
+
+        public CompilerResult Compile(CompilerOptions compilerOptions, BuildOptions buildOptions) => CompileAll();
+    }
+}
+
+namespace Siemens.Engineering.Hmi.Tag
+{
+    public class TagTable : ExportableObject
+    {
+    }
+
+    public class Tag
+    {
+    }
+
+    public abstract class TagFolderBase : ProjectObject
+    {
+        public List<TagTable> TagTables => Children<TagTable>();
+
+        public List<TagUserFolder> Folders => Children<TagUserFolder>();
+    }
+
+    public class TagSystemFolder : TagFolderBase
+    {
+    }
+
+    public class TagUserFolder : TagFolderBase
+    {
+    }
+}
+
+namespace Siemens.Engineering.Hmi.Screen
+{
+    public class Screen : ExportableObject
+    {
+    }
+
+    public abstract class ScreenFolderBase : ProjectObject
+    {
+        public List<Screen> Screens => Children<Screen>();
+
+        public List<ScreenUserFolder> Folders => Children<ScreenUserFolder>();
+    }
+
+    public class ScreenSystemFolder : ScreenFolderBase
+    {
+    }
+
+    public class ScreenUserFolder : ScreenFolderBase
+    {
+    }
+
+    public class ScreenOverview
+    {
+    }
+
+    public class ScreenGlobalElements
+    {
+    }
+
+    public class ScreenTemplateSystemFolder
+    {
+    }
+
+    public class ScreenTemplateUserFolder
+    {
+    }
+}
+
+namespace Siemens.Engineering.Hmi.Communication
+{
+    public class ConnectionAggregation
+    {
+    }
+}
+
+namespace Siemens.Engineering.Hmi.Cycle
+{
+    public class CycleAggregation
+    {
+    }
+}
+
+namespace Siemens.Engineering.Hmi.TextGraphicList
+{
+    public class GraphicListAggregation
+    {
+    }
+
+    public class TextListAggregation
+    {
+    }
+}
+
+namespace Siemens.Engineering.Hmi.Globalization
+{
+    public class MultiLingualGraphicAggregation
+    {
+    }
+}
+
+namespace Siemens.Engineering.Hmi.RuntimeScripting
+{
+    public class VBScriptSystemFolder
+    {
+    }
+
+    public class VBScriptUserFolder
+    {
+    }
+}
+
+namespace Siemens.Engineering.Library
+{
+    public class ProjectLibrary
+    {
+    }
+}
+
+namespace Siemens.Engineering.Library.Types
+{
+    public class LibraryTypeSystemFolder
+    {
+    }
+
+    public class LibraryTypeUserFolder
+    {
+    }
+}
+
+namespace Siemens.Engineering.Library.MasterCopies
+{
+    public class MasterCopySystemFolder
+    {
+    }
+
+    public class MasterCopyUserFolder
+    {
+    }
+}
