@@ -37,10 +37,14 @@ namespace tiaopenness.Tests
             return "<Member Name=\"" + name + "\" Datatype=\"" + datatype.Replace("\"", "&quot;") + "\">" + members + "</Member>";
         }
 
+        /// <summary>
+        /// The parser's XML of the folder, parsed once per test.
+        /// </summary>
+        private XElement OpcEditor => m_opcEditor = m_opcEditor ?? XElement.Parse(m_parser.CreateOpcEditorXmlFromExportPath(m_folder));
+
         private string Address(string name)
         {
-            m_opcEditor = m_opcEditor ?? XElement.Parse(m_parser.CreateOpcEditorXmlFromExportPath(m_folder));
-            return (string)m_opcEditor.Descendants("Item").Single(i => (string)i.Attribute("Name") == name).Attribute("Address");
+            return (string)OpcEditor.Descendants("Item").Single(i => (string)i.Attribute("Name") == name).Attribute("Address");
         }
 
         [Fact]
@@ -48,7 +52,7 @@ namespace tiaopenness.Tests
         {
             Datablock(Member("A", "Bool") + Member("B", "Bool") + Member("C", "Byte") + Member("D", "Bool") + Member("E", "Int") + Member("F", "Bool") + Member("G", "Char"));
             Assert.Equal(new[] { "DB5.DBX0.0", "DB5.DBX0.1", "DB5.DBB1", "DB5.DBX2.0", "DB5.DBW4", "DB5.DBX6.0", "DB5.DBB7" }, "ABCDEFG".Select(c => Address("DB." + c)));
-            Assert.Equal("8", (string)m_opcEditor.Element("Datablock").Attribute("ByteLength"));
+            Assert.Equal("8", (string)OpcEditor.Element("Datablock").Attribute("ByteLength"));
         }
 
         [Fact]
@@ -64,7 +68,7 @@ namespace tiaopenness.Tests
         {
             Write("Point", "ControllerDatatype", "Point", Member("R", "Real") + Member("V", "Bool"));
             Datablock(Member("Bits", "Array[0..9] of Bool") + Member("P", "Array[1..2] of \"Point\"") + Member("S", "String[4]") + Member("L", "String") + Member("W", "Word"));
-            XElement bits = XElement.Parse(m_parser.CreateOpcEditorXmlFromExportPath(m_folder)).Descendants("Item").First();
+            XElement bits = OpcEditor.Descendants("Item").First();
             Assert.Equal(new[] { "DB5.DBB0", "10", "2" }, new[] { "Address", "Elements", "ByteLength" }.Select(a => (string)bits.Attribute(a)));
             Assert.Equal(new[] { "DB5.DBD2", "DB5.DBX6.0", "DB5.DBD8", "DB5.DBB14", "DB5.DBB20", "DB5.DBW276" }, new[] { "P[1].R", "P[1].V", "P[2].R", "S", "L", "W" }.Select(n => Address("DB." + n)));
         }
@@ -88,7 +92,7 @@ namespace tiaopenness.Tests
         {
             Write("DB_Unknown", "GlobalDB", "DB_Unknown", Member("U", "Unknown_Type"), "<MemoryLayout>Standard</MemoryLayout><Number>7</Number>");
             Datablock(Member("A", "Bool"), "Optimized");
-            Assert.Empty(XElement.Parse(m_parser.CreateOpcEditorXmlFromExportPath(m_folder)).Elements("Datablock"));
+            Assert.Empty(OpcEditor.Elements("Datablock"));
             Assert.Equal("<DB><DB_Unknown>", m_parser.m_unresolvableDatablocks);
         }
 
