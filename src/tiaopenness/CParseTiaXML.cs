@@ -112,13 +112,14 @@ namespace tiaopenness
                 return null;
             }
             s7type db = new s7type() { m_name = Attribute(datablock, "Name"), m_number = int.Parse(Attribute(datablock, "Number")) };
+            List<XElement> sections = Sections(datablock).ToList();
             int bitpos = 0;
             // An instance DB holds the data of these sections in this order; Temp and Constant
             // hold none. A global DB has only Static.
             foreach (string sectionName in new[] { "Input", "Output", "InOut", "Static" })
             {
                 bitpos = Even(bitpos);
-                XElement section = Sections(datablock).FirstOrDefault(s => (string)s.Attribute("Name") == sectionName);
+                XElement section = sections.FirstOrDefault(s => (string)s.Attribute("Name") == sectionName);
                 if (section != null && !LayoutMembers(section.Elements(m_interface + "Member"), db.m_name + ".", ref bitpos, db))
                 {
                     return null;
