@@ -3,10 +3,17 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Siemens.Engineering;
 using Siemens.Engineering.Compiler;
 using Siemens.Engineering.Hmi;
+using Siemens.Engineering.Hmi.Communication;
+using Siemens.Engineering.Hmi.Cycle;
+using Siemens.Engineering.Hmi.Globalization;
+using Siemens.Engineering.Hmi.Screen;
+using Siemens.Engineering.Hmi.TextGraphicList;
 using Siemens.Engineering.HW;
+using Siemens.Engineering.SW;
 using TiaPortalOpennessClassLibrary;
 using Xunit;
 
@@ -90,6 +97,38 @@ namespace tiaopenness.Tests
 
             Assert.Equal("Export Default tag table in Folder " + m_folder, OpennessHelper.ExportItem(hmi.TagFolder.TagTables[0], ExportOptions.None, m_folder));
             Assert.Contains("<Hmi.Tag.TagTable", File.ReadAllText(Path.Combine(m_folder, "Default tag table.xml")));
+        }
+
+        [Fact]
+        public void BothFolderExportsWriteSourcesTemplatesAndHmiLists()
+        {
+            XElement hmi = XElement.Parse("<HmiTarget>"
+                + "<ExternalSourceSystemFolder><ExternalSource Name='Source'><Document /></ExternalSource></ExternalSourceSystemFolder>"
+                + "<ScreenTemplateSystemFolder><ScreenTemplate Name='Template'><Document /></ScreenTemplate></ScreenTemplateSystemFolder>"
+                + "<Screen Name='Overview'><Document /></Screen><Connection Name='Connection'><Document /></Connection>"
+                + "<TextList Name='Texts'><Document /></TextList><GraphicList Name='Graphics'><Document /></GraphicList>"
+                + "<Cycle Name='Cycle'><Document /></Cycle><MultiLingualGraphic Name='Logo'><Document /></MultiLingualGraphic></HmiTarget>");
+            object[] folders =
+            {
+                ProjectObject.Children<List<ExternalSourceSystemFolder>, ExternalSourceSystemFolder>(hmi)[0],
+                ProjectObject.Children<List<ScreenTemplateSystemFolder>, ScreenTemplateSystemFolder>(hmi)[0],
+                ProjectObject.Children<ScreenOverview, Screen>(hmi),
+                ProjectObject.Children<ConnectionAggregation, Connection>(hmi),
+                ProjectObject.Children<TextListAggregation, TextList>(hmi),
+                ProjectObject.Children<GraphicListAggregation, GraphicList>(hmi),
+                ProjectObject.Children<CycleAggregation, Cycle>(hmi),
+                ProjectObject.Children<MultiLingualGraphicAggregation, MultiLingualGraphic>(hmi),
+            };
+            string helperFolder = Directory.CreateDirectory(Path.Combine(m_folder, "helper")).FullName;
+            string tiaFolder = Directory.CreateDirectory(Path.Combine(m_folder, "tia")).FullName;
+            foreach (object folder in folders)
+            {
+                Assert.Equal("Export items in " + helperFolder, OpennessHelper.ExportFolderItems(folder, ExportOptions.None, helperFolder));
+                Assert.Equal("Export items in " + tiaFolder, CTIAOpenness.ExportPlcFolderItems(folder, ExportOptions.None, tiaFolder));
+            }
+            string[] names = { "Connection", "Cycle", "Graphics", "Logo", "Overview", "Source", "Template", "Texts" };
+            Assert.Equal(names, Directory.GetFiles(helperFolder).Select(Path.GetFileNameWithoutExtension).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal(names, Directory.GetFiles(tiaFolder).Select(Path.GetFileNameWithoutExtension).OrderBy(n => n, StringComparer.Ordinal));
         }
     }
 }

@@ -20,8 +20,9 @@ namespace TiaPortalOpennessClassLibrary
         public static string ExportFolderItems(dynamic exportFolder, ExportOptions exportOption, string exportPath)
         {
             // The folder is typed dynamic, so each "is" test below checks its runtime type, and
-            // each collection property is looked up at runtime.
-            if (exportFolder != null)
+            // each collection property is looked up at runtime. An aggregation or the screen
+            // overview is itself the collection. A missing export folder is reported below.
+            if (exportFolder != null && Directory.Exists(exportPath))
             {
                 // Only ArgumentOutOfRangeException is caught here. Any other exception thrown by
                 // an export or a property lookup goes back to the caller instead of becoming a
@@ -63,7 +64,7 @@ namespace TiaPortalOpennessClassLibrary
                     else if (exportFolder is ExternalSourceSystemFolder)
                     {
                         // Set the items in folder to item
-                        foreach (dynamic item in exportFolder.ExternalSource)
+                        foreach (dynamic item in exportFolder.ExternalSources)
                         {
                             // Export the item
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
@@ -83,7 +84,7 @@ namespace TiaPortalOpennessClassLibrary
                     else if (exportFolder is ConnectionAggregation)
                     {
                         // Set the items in folder to item
-                        foreach (dynamic item in exportFolder.Connections)
+                        foreach (dynamic item in exportFolder)
                         {
                             // Export the item
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
@@ -113,7 +114,7 @@ namespace TiaPortalOpennessClassLibrary
                     else if (exportFolder is ScreenTemplateSystemFolder || exportFolder is ScreenTemplateUserFolder)
                     {
                         // Set the items in folder to item
-                        foreach (dynamic item in exportFolder.ScreenTemplate)
+                        foreach (dynamic item in exportFolder.ScreenTemplates)
                         {
                             // Export the item
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
@@ -123,7 +124,7 @@ namespace TiaPortalOpennessClassLibrary
                     else if (exportFolder is ScreenOverview)
                     {
                         // Set the items in folder to item
-                        foreach (dynamic item in exportFolder.ScreenOverview)
+                        foreach (dynamic item in exportFolder)
                         {
                             // Export the item
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
@@ -133,7 +134,7 @@ namespace TiaPortalOpennessClassLibrary
                     else if (exportFolder is TextListAggregation)
                     {
                         // Set the items in folder to item
-                        foreach (dynamic item in exportFolder.TextList)
+                        foreach (dynamic item in exportFolder)
                         {
                             // Export the item
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
@@ -143,7 +144,7 @@ namespace TiaPortalOpennessClassLibrary
                     else if (exportFolder is GraphicListAggregation)
                     {
                         // Set the items in folder to item
-                        foreach (dynamic item in exportFolder.GraphicList)
+                        foreach (dynamic item in exportFolder)
                         {
                             // Export the item
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
@@ -153,7 +154,7 @@ namespace TiaPortalOpennessClassLibrary
                     else if (exportFolder is CycleAggregation)
                     {
                         // Set the items in folder to item
-                        foreach (dynamic item in exportFolder.Cycle)
+                        foreach (dynamic item in exportFolder)
                         {
                             // Export the item
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
@@ -173,7 +174,7 @@ namespace TiaPortalOpennessClassLibrary
                     else if (exportFolder is MultiLingualGraphicAggregation)
                     {
                         // Set the items in folder to item
-                        foreach (dynamic item in exportFolder.Cycle)
+                        foreach (dynamic item in exportFolder)
                         {
                             // Export the item
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
@@ -215,10 +216,9 @@ namespace TiaPortalOpennessClassLibrary
 			else
 			{
                 // The combined check has to come before the folder-only check. If the order were
-                // swapped, the combined message would never be returned. File.Exists returns
-                // false, without throwing, for a null or empty path and for a path that names a
-                // directory.
-                if (exportFolder == null && !File.Exists(exportPath))
+                // swapped, the combined message would never be returned. Directory.Exists returns
+                // false, without throwing, for a null or empty path.
+                if (exportFolder == null && !Directory.Exists(exportPath))
                 {
                     // Both inputs were rejected, so the caller gets one message covering the
                     // folder and the path.
@@ -226,10 +226,10 @@ namespace TiaPortalOpennessClassLibrary
                 }
                 else if (exportFolder == null)
                 {
-                    // Here the folder is null but the export path passed the File.Exists test.
+                    // Here the folder is null but the export path names an existing folder.
                     return "wrong systemfolder.";
                 }
-                else if (String.IsNullOrEmpty(exportPath) || !File.Exists(exportPath))
+                else if (String.IsNullOrEmpty(exportPath) || !Directory.Exists(exportPath))
                 {
                     // An empty or missing path is reported apart from the folder checks.
                     return "wrong exportpath.";

@@ -27,9 +27,9 @@ namespace tiaopenness
         public static string ExportPlcFolderItems(dynamic exportFolder,
             ExportOptions exportOption, string exportPath)
         {
-            // A null folder skips all export work and produces an error text instead. The two
-            // checks below it report whether the path is also missing.
-            if (exportFolder != null)
+            // A null folder or a missing export folder skips all export work and produces an error
+            // text instead. The checks below it report which of the two is wrong.
+            if (exportFolder != null && Directory.Exists(exportPath))
             {
                 // Only ArgumentOutOfRangeException is turned into a result text. Any other
                 // exception from the dynamic member access or from the export escapes to the
@@ -42,7 +42,8 @@ namespace tiaopenness
                     {
                         // exportFolder is dynamic, so each member such as TagTables or Screens is
                         // looked up at run time. A member missing on the actual type throws
-                        // RuntimeBinderException instead of failing to compile.
+                        // RuntimeBinderException instead of failing to compile. An aggregation or
+                        // the screen overview is itself the collection.
                         foreach (var item in exportFolder.TagTables)
                         {
                             // Each item is handed to ExportPlcItem with the same options and
@@ -117,7 +118,7 @@ namespace tiaopenness
                     //PLC外部源文件
                     else if (exportFolder is ExternalSourceSystemFolder)
                     {
-                        foreach (var externalsource in exportFolder.ExternalSource)
+                        foreach (var externalsource in exportFolder.ExternalSources)
                         {
                             ExportPlcItem(externalsource, exportOption, exportPath);
                         }
@@ -133,7 +134,7 @@ namespace tiaopenness
                     //HMI连接
                     else if (exportFolder is ConnectionAggregation)
                     {
-                        foreach (var connection in exportFolder.Connections)
+                        foreach (var connection in exportFolder)
                         {
                             ExportPlcItem(connection, exportOption, exportPath);
                         }
@@ -159,8 +160,8 @@ namespace tiaopenness
                         exportFolder is ScreenTemplateUserFolder)
                     {
                         // System and user template folders share one branch because both are read
-                        // through the same ScreenTemplate member.
-                        foreach (var screen in exportFolder.ScreenTemplate)
+                        // through the same ScreenTemplates member.
+                        foreach (var screen in exportFolder.ScreenTemplates)
                         {
                             ExportPlcItem(screen, exportOption, exportPath);
                         }
@@ -168,7 +169,7 @@ namespace tiaopenness
                     //HMI画面总览
                     else if (exportFolder is ScreenOverview)
                     {
-                        foreach (var item in exportFolder.ScreenOverview)
+                        foreach (var item in exportFolder)
                         {
                             ExportPlcItem(item, exportOption, exportPath);
                         }
@@ -176,7 +177,7 @@ namespace tiaopenness
                     //HMI文本列表
                     else if (exportFolder is TextListAggregation)
                     {
-                        foreach (var othergl in exportFolder.TextList)
+                        foreach (var othergl in exportFolder)
                         {
                             ExportPlcItem(othergl, exportOption, exportPath);
                         }
@@ -184,7 +185,7 @@ namespace tiaopenness
                     //HMI图形列表
                     else if (exportFolder is GraphicListAggregation)
                     {
-                        foreach (var item in exportFolder.GraphicList)
+                        foreach (var item in exportFolder)
                         {
                             ExportPlcItem(item, exportOption, exportPath);
                         }
@@ -192,7 +193,7 @@ namespace tiaopenness
                     //HMI采集周期
                     else if (exportFolder is CycleAggregation)
                     {
-                        foreach (var tag in exportFolder.Cycle)
+                        foreach (var tag in exportFolder)
                         {
                             ExportPlcItem(tag, exportOption, exportPath);
                         }
@@ -209,7 +210,7 @@ namespace tiaopenness
                     //HMI多语言图形
                     else if (exportFolder is MultiLingualGraphicAggregation)
                     {
-                        foreach (var gl16 in exportFolder.Cycle)
+                        foreach (var gl16 in exportFolder)
                         {
                             ExportPlcItem(gl16, exportOption, exportPath);
                         }
@@ -247,18 +248,17 @@ namespace tiaopenness
                 }
             }
             else if (exportFolder == null &&
-                !File.Exists(exportPath))
+                !Directory.Exists(exportPath))
             {
-                // Reached when there is no folder and no file exists at exportPath. The path is
-                // checked with File.Exists, which returns false for a directory.
+                // Reached when there is no folder and no folder exists at exportPath.
                 return "wrong systemfolder and export path.";
             }
             else if (exportFolder == null)
             {
-                // Reached when there is no folder but a file does exist at exportPath.
+                // Reached when there is no folder but a folder does exist at exportPath.
                 return "wrong systemfolder.";
             }
-            else if (string.IsNullOrEmpty(exportPath) || !File.Exists(exportPath))
+            else if (string.IsNullOrEmpty(exportPath) || !Directory.Exists(exportPath))
             {
                 return "wrong exportpath.";
             }

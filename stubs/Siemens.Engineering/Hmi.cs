@@ -1,6 +1,8 @@
 // Stand-in of TIA Portal V13 SP1's Openness API (namespaces Siemens.Engineering.Hmi and
-// Siemens.Engineering.Library), not the real product: an HMI target's tag and screen folders; the
-// other types are only tested with "is" by the project and stay empty.
+// Siemens.Engineering.Library), not the real product: an HMI target's tag, screen and screen
+// template folders, and its screen overview, connections, cycles, text and graphic lists and
+// multilingual graphics, each aggregation being the collection itself; the other types are only
+// tested with "is" by the project and stay empty.
 using System.Collections.Generic;
 using Siemens.Engineering.Compiler;
 using Siemens.Engineering.Hmi.Screen;
@@ -66,7 +68,7 @@ namespace Siemens.Engineering.Hmi.Screen
     {
     }
 
-    public class ScreenOverview
+    public class ScreenOverview : List<Screen>
     {
     }
 
@@ -74,43 +76,72 @@ namespace Siemens.Engineering.Hmi.Screen
     {
     }
 
-    public class ScreenTemplateSystemFolder
+    public class ScreenTemplate : ExportableObject
     {
     }
 
-    public class ScreenTemplateUserFolder
+    public abstract class ScreenTemplateFolderBase : ProjectObject
+    {
+        public List<ScreenTemplate> ScreenTemplates => Children<ScreenTemplate>();
+    }
+
+    public class ScreenTemplateSystemFolder : ScreenTemplateFolderBase
+    {
+    }
+
+    public class ScreenTemplateUserFolder : ScreenTemplateFolderBase
     {
     }
 }
 
 namespace Siemens.Engineering.Hmi.Communication
 {
-    public class ConnectionAggregation
+    public class Connection : ExportableObject
+    {
+    }
+
+    public class ConnectionAggregation : List<Connection>
     {
     }
 }
 
 namespace Siemens.Engineering.Hmi.Cycle
 {
-    public class CycleAggregation
+    public class Cycle : ExportableObject
+    {
+    }
+
+    public class CycleAggregation : List<Cycle>
     {
     }
 }
 
 namespace Siemens.Engineering.Hmi.TextGraphicList
 {
-    public class GraphicListAggregation
+    public class GraphicList : ExportableObject
     {
     }
 
-    public class TextListAggregation
+    public class GraphicListAggregation : List<GraphicList>
+    {
+    }
+
+    public class TextList : ExportableObject
+    {
+    }
+
+    public class TextListAggregation : List<TextList>
     {
     }
 }
 
 namespace Siemens.Engineering.Hmi.Globalization
 {
-    public class MultiLingualGraphicAggregation
+    public class MultiLingualGraphic : ExportableObject
+    {
+    }
+
+    public class MultiLingualGraphicAggregation : List<MultiLingualGraphic>
     {
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in of TIA Portal V13 SP1's Openness API (namespace Siemens.Engineering.SW), not the real
-// product: the PLC software folders, blocks, tag tables and data types of a stand-in project file.
+// product: the PLC software folders, blocks, tag tables, data types and external sources of a
+// stand-in project file.
 using System.Collections.Generic;
 using Siemens.Engineering.Compiler;
 
@@ -77,7 +78,12 @@ namespace Siemens.Engineering.SW
     {
     }
 
-    public class ExternalSourceSystemFolder
+    public class ExternalSource : ExportableObject
     {
+    }
+
+    public class ExternalSourceSystemFolder : ProjectObject
+    {
+        public List<ExternalSource> ExternalSources => Children<ExternalSource>();
     }
 }
