@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Siemens.Engineering;
+using Siemens.Engineering.SW;
 using Xunit;
 
 // CTIAOpenness keeps its results in static fields.
@@ -122,6 +124,26 @@ namespace tiaopenness.Tests
             Assert.Equal("wrong export path.", CTIAOpenness.ExportPlcItem("item", ExportOptions.None, ""));
             Assert.Equal("wrong export path.", CTIAOpenness.ExportPlcItem("item", ExportOptions.None, Path.Combine(m_folder, "missing")));
             Assert.Equal("wrong object type. (only IEngineeringObject)", CTIAOpenness.ExportPlcItem("item", ExportOptions.None, m_folder));
+        }
+
+        [Fact]
+        public void DisposeTIAClosesThePortalThatAnotherInstanceFollowed()
+        {
+            bool disposed = false;
+            ((CTIAOpenness)m_tia).m_TiaPortal.Disposed += (sender, e) => disposed = true;
+            new CTIAOpenness();
+            Assert.Equal(0, m_tia.DisposeTIA());
+            Assert.True(disposed);
+        }
+
+        [Fact]
+        public void ExportPlcItemReplacesTheEarlierFileOfABlockWithAColon()
+        {
+            Block block = ProjectObject.Children<List<Block>, Block>(XElement.Parse("<Program><Block Name='Pump:1' IsConsistent='true'><Document /></Block></Program>"))[0];
+            string exported = "Export Pump:1 in Folder " + m_folder;
+            Assert.Equal(exported, CTIAOpenness.ExportPlcItem(block, ExportOptions.None, m_folder));
+            Assert.Equal(exported, CTIAOpenness.ExportPlcItem(block, ExportOptions.None, m_folder));
+            Assert.Equal("", CTIAOpenness.m_FaultyBlocks);
         }
 
         private string[] ExportedNames()

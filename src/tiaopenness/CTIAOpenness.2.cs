@@ -38,10 +38,11 @@ namespace tiaopenness
 
                         // A colon at index 1 is the drive letter and is kept; only the last colon
                         // after it becomes an underscore, so "C:\out\A:B.xml" becomes
-                        // "C:\out\A_B.xml".
+                        // "C:\out\A_B.xml"; an earlier file of that name is deleted too.
                         if (_exportfilepath.LastIndexOf(":") > 1)
                         {
                             _exportfilepath = _exportfilepath.Remove(_exportfilepath.LastIndexOf(":"),1).Insert(_exportfilepath.LastIndexOf(":"), "_");
+                            if (System.IO.File.Exists(_exportfilepath)) System.IO.File.Delete(_exportfilepath);
                         }
 
                         // Blocks that are not consistent are not exported; they are recorded as

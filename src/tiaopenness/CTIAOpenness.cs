@@ -24,8 +24,9 @@ namespace tiaopenness
         //构造函数
         public CTIAOpenness()
         {            
-            // Hooked in every constructor, so each instance adds another handler to the same
-            // AppDomain event, and none is ever removed.
+            // Hooked in every constructor; the static handler is removed first, so the AppDomain
+            // event holds it once however many instances are made.
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(MyResolver);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(MyResolver);
             
             m_TiaStarted = false;

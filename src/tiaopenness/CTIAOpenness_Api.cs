@@ -12,7 +12,7 @@ namespace tiaopenness
     {
         /// <summary>
         /// These are static, so every instance in the process shares and overwrites the same
-        /// results.
+        /// results. m_TiaStarted is kept per instance, as each instance has its own portal.
         /// </summary>
         public static string m_ResultingXML = "";
         public static string m_FaultyBlocks = "";
@@ -20,7 +20,7 @@ namespace tiaopenness
         public static string m_unresolvableDatablocks = "";        
         public static string m_unresolvedSymbols = "";
         public static string m_LastTiaError = "";
-        public static bool m_TiaStarted = false;
+        public bool m_TiaStarted = false;
 
         /// <summary>
         /// Returns 0 on success and 1 on any exception; a station name that matches nothing still
