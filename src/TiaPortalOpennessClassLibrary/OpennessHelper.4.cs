@@ -42,10 +42,14 @@ namespace TiaPortalOpennessClassLibrary
 
                         //Display saveFileDialog by calling ShowDialog method 
                         saveFileDialog.InitialDirectory = exportPath; 
-                        saveFileDialog.ShowDialog();
+                        DialogResult saveResult = saveFileDialog.ShowDialog();
 
                         //Get complete path of file
                         exportFileName = saveFileDialog.FileName.ToString();
+                        saveFileDialog.Dispose();
+                        // A cancelled dialog leaves no file name, so nothing is exported.
+                        if (saveResult != DialogResult.OK)
+                        { return "Export canceled."; }
                     }
                     while (System.IO.File.Exists(exportFileName));//防止有文件会异常
                     compileMessage = "Compile first.";

@@ -37,6 +37,7 @@ namespace TiaPortalOpennessClassLibrary
 			}
 			if (registryKey == null || registryKey.GetValue("Path") == null)
 			{
+				registryKey?.Close();
 				return null;
 			}
 			// The stored path must end with a separator, since the subfolder is appended without
@@ -47,6 +48,7 @@ namespace TiaPortalOpennessClassLibrary
 				// Falls back to the SP1 folder only when the base V13 folder is absent.
 				text2 = registryKey.GetValue("Path").ToString() + "PublicAPI\\V13 SP1";
 			}
+			registryKey.Close();
 			string text3 = Path.GetFullPath(Path.Combine(text2, text));
 			if (File.Exists(text3))
 			{
