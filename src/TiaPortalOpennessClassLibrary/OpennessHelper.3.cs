@@ -200,9 +200,13 @@ namespace TiaPortalOpennessClassLibrary
                             OpennessHelper.ExportItem(item, exportOption, exportPath);
                         }
                     }
-                    // This message is returned whenever no caught exception occurs, including when
-                    // the folder matches none of the types above and nothing was exported. An
-                    // empty collection also gives this message.
+                    // A folder of a type that none of the branches above exports is not a success.
+                    else
+                    {
+                        return "wrong systemfolder.";
+                    }
+                    // This message is returned whenever no caught exception occurs; an empty
+                    // collection also gives it.
                     return "Export items in " + exportPath;
                 }
                 catch (ArgumentOutOfRangeException e)

@@ -59,11 +59,12 @@ namespace tiaopenness
                             return "Compile first. " + exportItem.Name;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
-                        // A failing export is reported the same way as an inconsistent block.
+                        // A failing export is recorded as faulty too, as that list is all that
+                        // ExportStation's caller sees, but the real error is returned.
                         m_FaultyBlocks += "<" + exportItem.Name + ">";
-                        return "Compile first. " + exportItem.Name;
+                        return e.Message + ": Export fail.";
                     }
                 }
                 else

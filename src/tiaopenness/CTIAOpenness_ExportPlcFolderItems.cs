@@ -235,9 +235,13 @@ namespace tiaopenness
                             ExportPlcItem(block, exportOption, exportPath);
                         }
                     }
+                    // A folder of a type that none of the branches above exports is not a success.
+                    else
+                    {
+                        return "wrong systemfolder.";
+                    }
                     // The returned text names the target path and does not say how many items were
-                    // written. Type branches that match nothing, or empty folders, also reach this
-                    // line.
+                    // written. Empty folders also reach this line.
                     return "Export items in " + exportPath;
                 }
                 catch (ArgumentOutOfRangeException argEx)
