@@ -2,10 +2,6 @@ using System.Collections.Generic;
 
 namespace tiaopenness
 {
-    public partial class CTIAOpenness : ITIAOpenness
-    {
-    }
-
     public class s7element
     {
         public string varname;
