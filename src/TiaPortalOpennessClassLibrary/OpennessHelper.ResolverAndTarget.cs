@@ -22,12 +22,12 @@ namespace TiaPortalOpennessClassLibrary
 		{
 			// Only names of the form "Name, Version=..., ..." are handled; a bare name without a
 			// comma is left to other resolvers.
-			int num = args.Name.IndexOf(',');
-			if (num == -1)
+			int commaIndex = args.Name.IndexOf(',');
+			if (commaIndex == -1)
 			{
 				return null;
 			}
-			string text = args.Name.Substring(0, num) + ".dll";
+			string dllName = args.Name.Substring(0, commaIndex) + ".dll";
 			// The 32-bit registry view is tried first, then the native path, so either registry
 			// layout is found.
 			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Siemens\\Automation\\_InstalledSW\\TIAP13\\TIA_Opns");
@@ -42,17 +42,17 @@ namespace TiaPortalOpennessClassLibrary
 			}
 			// The stored path must end with a separator, since the subfolder is appended without
 			// one.
-			string text2 = registryKey.GetValue("Path").ToString() + "PublicAPI\\V13";
-			if (!Directory.Exists(text2))
+			string apiPath = registryKey.GetValue("Path").ToString() + "PublicAPI\\V13";
+			if (!Directory.Exists(apiPath))
 			{
 				// Falls back to the SP1 folder only when the base V13 folder is absent.
-				text2 = registryKey.GetValue("Path").ToString() + "PublicAPI\\V13 SP1";
+				apiPath = registryKey.GetValue("Path").ToString() + "PublicAPI\\V13 SP1";
 			}
 			registryKey.Close();
-			string text3 = Path.GetFullPath(Path.Combine(text2, text));
-			if (File.Exists(text3))
+			string dllPath = Path.GetFullPath(Path.Combine(apiPath, dllName));
+			if (File.Exists(dllPath))
 			{
-				return Assembly.LoadFrom(text3);
+				return Assembly.LoadFrom(dllPath);
 			}
 			return null;
 		}
@@ -63,12 +63,12 @@ namespace TiaPortalOpennessClassLibrary
 			// The first controller or HMI item in enumeration order wins; null if none.
 			foreach (IDeviceItem deviceItem in device.DeviceItems)
 			{
-				ControllerTarget controllerTarget = (object)deviceItem as ControllerTarget;
+				ControllerTarget controllerTarget = deviceItem as ControllerTarget;
 				if (controllerTarget != null)
 				{
 					return controllerTarget;
 				}
-				Siemens.Engineering.Hmi.HmiTarget hmiTarget = (object)deviceItem as Siemens.Engineering.Hmi.HmiTarget;
+				Siemens.Engineering.Hmi.HmiTarget hmiTarget = deviceItem as Siemens.Engineering.Hmi.HmiTarget;
 				if (hmiTarget != null)
 				{
 					return hmiTarget;
