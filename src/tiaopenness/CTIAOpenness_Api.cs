@@ -122,13 +122,13 @@ namespace tiaopenness
 
             try
             {
-                CParseTiaXML pp = new CParseTiaXML();
+                CParseTiaXML parser = new CParseTiaXML();
 
-                m_ResultingXML = pp.CreateOpcEditorXmlFromExportPath(ExportPath);
+                m_ResultingXML = parser.CreateOpcEditorXmlFromExportPath(ExportPath);
 
-                m_unresolvabeleTypes = pp.m_unresolvabeleTypes;
-                m_unresolvableDatablocks = pp.m_unresolvableDatablocks;
-                m_unresolvedSymbols = pp.m_unresolvedSymbols;
+                m_unresolvabeleTypes = parser.m_unresolvabeleTypes;
+                m_unresolvableDatablocks = parser.m_unresolvableDatablocks;
+                m_unresolvedSymbols = parser.m_unresolvedSymbols;
             }
             catch(Exception ex)
             {

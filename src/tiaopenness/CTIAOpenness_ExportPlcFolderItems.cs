@@ -177,9 +177,9 @@ namespace tiaopenness
                     //HMI文本列表
                     else if (exportFolder is TextListAggregation)
                     {
-                        foreach (var othergl in exportFolder)
+                        foreach (var textList in exportFolder)
                         {
-                            ExportPlcItem(othergl, exportOption, exportPath);
+                            ExportPlcItem(textList, exportOption, exportPath);
                         }
                     }
                     //HMI图形列表
@@ -193,26 +193,26 @@ namespace tiaopenness
                     //HMI采集周期
                     else if (exportFolder is CycleAggregation)
                     {
-                        foreach (var tag in exportFolder)
+                        foreach (var cycle in exportFolder)
                         {
-                            ExportPlcItem(tag, exportOption, exportPath);
+                            ExportPlcItem(cycle, exportOption, exportPath);
                         }
                     }
                     //变量用户文件夹
                     else if (exportFolder is Siemens.Engineering.SW.ControllerTagUserFolder ||
                         exportFolder is Siemens.Engineering.Hmi.Tag.TagUserFolder)
                     {
-                        foreach (var tag in exportFolder.TagTables)
+                        foreach (var tagTable in exportFolder.TagTables)
                         {
-                            ExportPlcItem(tag, exportOption, exportPath);
+                            ExportPlcItem(tagTable, exportOption, exportPath);
                         }
                     }
                     //HMI多语言图形
                     else if (exportFolder is MultiLingualGraphicAggregation)
                     {
-                        foreach (var gl16 in exportFolder)
+                        foreach (var graphic in exportFolder)
                         {
-                            ExportPlcItem(gl16, exportOption, exportPath);
+                            ExportPlcItem(graphic, exportOption, exportPath);
                         }
                     }
                     //HMI用户画面，注意，这个只是第一层
@@ -220,9 +220,9 @@ namespace tiaopenness
                     {
                         // Only the screens directly in this folder are exported. Screens in
                         // subfolders are not visited.
-                        foreach (var hmi in exportFolder.Screens)
+                        foreach (var screen in exportFolder.Screens)
                         {
-                            ExportPlcItem(hmi, exportOption, exportPath);
+                            ExportPlcItem(screen, exportOption, exportPath);
                         }
                     }
                     //PLC用户函数块，注意，这个只是第一层
