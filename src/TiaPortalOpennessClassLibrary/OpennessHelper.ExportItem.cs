@@ -45,7 +45,7 @@ namespace TiaPortalOpennessClassLibrary
                         DialogResult saveResult = saveFileDialog.ShowDialog();
 
                         //Get complete path of file
-                        exportFileName = saveFileDialog.FileName.ToString();
+                        exportFileName = saveFileDialog.FileName;
                         saveFileDialog.Dispose();
                         // A cancelled dialog leaves no file name, so nothing is exported.
                         if (saveResult != DialogResult.OK)

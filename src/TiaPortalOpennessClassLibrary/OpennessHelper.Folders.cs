@@ -29,7 +29,7 @@ namespace TiaPortalOpennessClassLibrary
         {
             // Builds a tree of the folder's subfolders, where each node holds its own tag-table
             // contents and its own subfolders.
-            Collection<UserFolder> obj = new Collection<UserFolder>();
+            Collection<UserFolder> folders = new Collection<UserFolder>();
 
             // Each folder that GetSubFolder returns is visited once, and the recursion ends at a
             // folder with no subfolders.
@@ -43,9 +43,9 @@ namespace TiaPortalOpennessClassLibrary
                 // This recursion has no depth limit, so the tree's depth follows the project's
                 // folder nesting.
                 subitem.SubFolder = Userfolder(item);
-                obj.Add(subitem);
+                folders.Add(subitem);
             }
-            return obj;
+            return folders;
         }
 
 
@@ -58,7 +58,7 @@ namespace TiaPortalOpennessClassLibrary
         /// <returns>Collection(OpennessHelper.UserFolder)</returns>
         public static Collection<UserFolder> Tagtables(dynamic tagtabelefolder)
         {
-            Collection<UserFolder> obj = new Collection<UserFolder>();
+            Collection<UserFolder> items = new Collection<UserFolder>();
             // A null input gives an empty collection. Any other value must be enumerable, or the
             // foreach fails at runtime through the dynamic binder.
             if (tagtabelefolder != null)
@@ -69,10 +69,10 @@ namespace TiaPortalOpennessClassLibrary
                     // are left as the UserFolder defaults.
                     UserFolder subitem = new UserFolder();
                     subitem.ItemData = item;
-                    obj.Add(subitem);
+                    items.Add(subitem);
                 }
             }
-            return obj;
+            return items;
         }
 
         #endregion

@@ -114,11 +114,11 @@ namespace tiaopenness
                     // the stored error text. If a separator is missing, IndexOf gives -1 and
                     // Substring throws, which leaves m_LastTiaError empty.
                     errormessage = errormessage.Substring(errormessage.IndexOf("\r\n\r\n") + 4);
-                    string m_LastTiaError1 = errormessage.Substring(0, errormessage.IndexOf("\r\n\r\n"));
+                    string firstPart = errormessage.Substring(0, errormessage.IndexOf("\r\n\r\n"));
                     errormessage = errormessage.Substring(errormessage.IndexOf("\r\n\r\n") + 4);
                     // The second part keeps only its first line, up to the next "\r\n".
-                    string m_LastTiaError2 = errormessage.Substring(0, errormessage.IndexOf("\r\n"));
-                    m_LastTiaError = m_LastTiaError1 + "\r\n" + m_LastTiaError2;
+                    string secondPart = errormessage.Substring(0, errormessage.IndexOf("\r\n"));
+                    m_LastTiaError = firstPart + "\r\n" + secondPart;
                 }
                 catch (Exception exception1)
                 {
